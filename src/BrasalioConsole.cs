@@ -1,6 +1,5 @@
 using Autofac;
 using Autofac.Extras.DynamicProxy2;
-using BarcodeLib;
 using Castle.DynamicProxy;
 using Castle.DynamicProxy.Generators;
 using Common;
@@ -146,7 +145,7 @@ namespace brasalio
                 // 定义远程服务器端点
                 IPEndPoint remote = new IPEndPoint(IPAddress.Broadcast, 9050);
 
-                string sender = GetMachineName();//只需要用户名
+                string sender = GetProcessorId();//与response中跳过本机消息时比较的编号一致
                 StringBuilder sb = new StringBuilder();
                 sb.Append("sender:" + sender + "\n");
                 sb.Append("receiver:" + receiver + "\n");

@@ -33,12 +33,16 @@ namespace brasalio.uc
 
         private void DrawRuleY(PaintEventArgs e)
         {
-            
+            // One tick every 10 mm down the left edge, below the horizontal rule.
+            for (double y = offset; pixel > 0 && y < this.Height; y += pixel)
+                e.Graphics.DrawLine(Pens.Black, offset, (float)y, offset + 5, (float)y);
         }
 
         private void DrawRuleX(PaintEventArgs e)
         {
-            
+            // One tick every 10 mm along the top edge, right of the vertical rule.
+            for (double x = offset; pixel > 0 && x < this.Width; x += pixel)
+                e.Graphics.DrawLine(Pens.Black, (float)x, offset, (float)x, offset + 5);
         }
 
         private void uc_carddisplay_Resize(object sender, EventArgs e)
@@ -68,7 +72,18 @@ namespace brasalio.uc
 
         private void ry_Paint(object sender, PaintEventArgs e)
         {
-
+            int pixsel=38;
+            int curr=0;
+            int addc=5;
+            int curs=0;
+            Font fn=new Font("arial",9);
+            // Same labels as rx_Paint, down the vertical rule.
+            while (curr < this.Height)
+            {
+                e.Graphics.DrawString(curr.ToString(),fn,new SolidBrush(Color.Black),2,curs*pixsel);
+                curr = curr + addc;
+                curs = curs+1;
+            }
         }
     }
 }
