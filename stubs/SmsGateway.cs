@@ -60,7 +60,7 @@ public class SmsGateway
             return "error: user, pwd, phone and msg are all needed";
         lock (this)
         {
-            File.AppendAllText(file, string.Join("\t", fields) + "\n", Encoding.UTF8);
+            File.AppendAllText(file, string.Join("\t", fields) + "\n", new UTF8Encoding(false));
             count++;
             return "ok " + count + " " + query["phone"];
         }

@@ -1,3 +1,4 @@
+using System.IO;
 using brasalio;
 using Xunit;
 
@@ -17,11 +18,13 @@ namespace tests
         }
 
         [Fact]
-        public void TicketSignsInOnce()
+        public void TicketSignsInOnceWithAGreeting()
         {
             Kiosk.Form.Signin(Kiosk.Member1);
             Assert.Equal(1, Kiosk.Count("select count(*) from signin where ticket_no = '1000-0000-0001' and venue_name = '总签到'"));
             Assert.Contains("签到成功", Status());
+            Assert.Equal(new[] { "kiosk\t4cb9c8a8048fd02294477fcb1a41191a\t13800000001\t张三（甲公司），欢迎您参加本次活动！" },
+                File.ReadAllLines(Kiosk.SmsFile));
 
             Kiosk.Form.Signin(Kiosk.Member1);
             Assert.Equal(1, Kiosk.Count("select count(*) from signin"));
