@@ -24,8 +24,8 @@ namespace brasalio.message
         
         public static void sync(string receiver) {
             logger.Info("向客户端{0}请求同步签到数据", receiver);
-            BrasalioConsole.SendUDPMessage("sync", receiver, ip() + "," + BrasalioConsole.GetLastSigninDate());
             BrasalioConsole.StartTcpListener();
+            BrasalioConsole.SendUDPMessage("sync", receiver, ip() + "," + BrasalioConsole.GetLastSigninDate());
         }
 
         public static void signin(string data) {
