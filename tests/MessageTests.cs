@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -22,7 +24,7 @@ namespace tests
             thread = new Thread(() => BrasalioConsole.ReceiveBroadcast(form));
             thread.IsBackground = true;
             thread.Start();
-            Thread.Sleep(300);
+            Kiosk.WaitFor(() => IPGlobalProperties.GetIPGlobalProperties().GetActiveUdpListeners().Any(e => e.Port == 9050));
         }
 
         public void Dispose()
@@ -112,7 +114,7 @@ namespace tests
 
             DataAccess.Exec("delete from signin");
             BrasalioConsole.StartTcpListener();
-            Thread.Sleep(300);
+            Kiosk.WaitFor(() => IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Any(e => e.Port == 2000));
             BrasalioConsole.SendTcpMessage("127.0.0.1", answer);
             Kiosk.WaitFor(() => Kiosk.Count("select count(*) from signin where ticket_no = '1000-0000-0002'") == 1);
         }
