@@ -59,6 +59,7 @@ namespace brasalio.common
                     Stream resStream = responses.GetResponseStream();
                     StreamReader sr = new StreamReader(resStream);
                     jsret = sr.ReadToEnd();
+                    responses.Close();
 
                     // The gateway's response body is returned as is.
                     return jsret;
