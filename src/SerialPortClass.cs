@@ -32,6 +32,10 @@ namespace brasalio
 
         private string accessPortBaudrate = "";
 
+        private SerialDataReceivedEventHandler dataReceived = null;
+
+        private readonly object sendLock = new object();
+
         #endregion
 
         #region 其他变量
@@ -57,8 +61,11 @@ namespace brasalio
             accessPort = aPort;
             accessPortBaudrate = aPortBaudrate;
 
+            dataReceived = callback;
+
             comm.NewLine = "\r\n";
             comm.RtsEnable = true;
+            comm.DataReceived += dataReceived;
         }
 
         #endregion
@@ -88,7 +95,8 @@ namespace brasalio
                 }
                 catch (Exception err)
                 {
-                    comm = new SerialPort();
+                    comm = new SerialPort() { NewLine = comm.NewLine, RtsEnable = comm.RtsEnable };
+                    comm.DataReceived += dataReceived;
                     msg = err.Message;                    
                     logger.Info("打开串口失败:" + err.Message);
                     return false;
@@ -121,7 +129,8 @@ namespace brasalio
                 catch (Exception err)
                 {
                     msg = err.Message;
-                    comm = new SerialPort();
+                    comm = new SerialPort() { NewLine = comm.NewLine, RtsEnable = comm.RtsEnable };
+                    comm.DataReceived += dataReceived;
                     logger.Info("关闭串口失败:" + err.Message);
                     return false;
                 }
@@ -132,7 +141,7 @@ namespace brasalio
 
         public void SendMsgAsyn(string msg)
         {
-            Thread thread = new Thread(SendMsg);
+            Thread thread = new Thread(command => { lock (sendLock) SendMsg(command); });
             object message = msg;
             thread.Start(message);
         }
@@ -193,6 +202,7 @@ namespace brasalio
                 catch (Exception err)
                 {
                     logger.Info("发送串口命令失败:"+err.Message);
+                    ClosePort(out str);
                 }
             }
         }

@@ -44,5 +44,15 @@ namespace tests
             Assert.Contains("门票无权进入总签到", Status());
             Assert.Equal(0, Kiosk.Count("select count(*) from signin"));
         }
+
+        [Fact]
+        public void GateKeepsItsSettingsWhenItsPortFailsToOpen()
+        {
+            SerialPortClass gate = new SerialPortClass("/dev/ttyNoGate", "9600", null);
+            string message;
+            Assert.False(gate.OpenPort(out message));
+            Assert.Equal("\r\n", gate.CommPort.NewLine);
+            Assert.True(gate.CommPort.RtsEnable);
+        }
     }
 }
