@@ -53,6 +53,8 @@ namespace tests
             Assert.Null(member.email);
             Assert.Null(member.mobile);
             Assert.Null(member.coupon);
+            Assert.Null(member.orderid);
+            Assert.Null(member.emailNotice);
             Assert.Equal(0, member.payState);
             Assert.Equal(2, member.eventID);
             Assert.Equal(new System.DateTime(2026, 12, 14, 9, 0, 0), member.createDate);

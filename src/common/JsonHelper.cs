@@ -44,9 +44,13 @@ namespace brasalio.common
         {
             try
             {
-                // Convert.ToInt32 turns null into 0, so a missing value gives 0 here, not null;
-                // only unparsable or out-of-range text reaches the catch. Text like "3.5" is not
-                // accepted by the string overload and falls to null.
+                // Convert.ToInt32 would turn null into 0, so a missing value is checked first and
+                // gives null; unparsable or out-of-range text reaches the catch. Text like "3.5" is
+                // not accepted by the string overload and falls to null.
+                if (ob == null)
+                {
+                    return null;
+                }
                 int temp = Convert.ToInt32(ob);
                 return temp;
             }
@@ -118,7 +122,11 @@ namespace brasalio.common
             try
             {
                 // A string must be "True" or "False" in any letter case; "1" or "0" as text fails
-                // and gives null. A null input gives false, not null.
+                // and gives null. A null input is checked first, as Convert.ToBoolean would give false.
+                if (ob == null)
+                {
+                    return null;
+                }
                 bool temp = Convert.ToBoolean(ob);
                 return temp;
             }
