@@ -274,6 +274,11 @@ namespace brasalio
             int recv = sock.ReceiveFrom(data, ref ep);
             stringData = Encoding.UTF8.GetString(data, 0, recv);
             string[] txts = stringData.Split('\n');
+            if (txts.Length < 4)
+            {
+                type = string.Empty;
+                return string.Empty;
+            }
             var sender = Regex.Replace(txts[0], @"^sender:", "");
             var receiver = Regex.Replace(txts[1], @"^receiver:", "");
             type = Regex.Replace(txts[2], @"^type:", "");
@@ -432,6 +437,7 @@ where not exists(select * from signin where ticket_no = '{0}' and machine_name =
             catch(Exception ex)
             {
                 utils.WriteLog(ex.ToString(), "");
+                return;
             }
 
             BrasalioConsole.logger.Info("用户签到：机器名称：{0},门票编号：{1},会场名称：{2},签到时间：{3}", machine_name, ticket_no, venue_name, signin_date);
@@ -445,7 +451,7 @@ where not exists(select * from signin where ticket_no = '{0}' and machine_name =
                 if (!string.IsNullOrEmpty(record))
                     AddSigninState(record);
             }
-            return records.Length;
+            return records.Count(record => !string.IsNullOrEmpty(record));
         }
 
         /// <summary>
@@ -613,9 +619,7 @@ where not exists(select * from signin where ticket_no = '{0}' and machine_name =
 
         public static void SendTcpMessage(string ip, string message)
         {
-            ThreadParam.message = message;
-            ThreadParam.ip = ip;
-            Thread thread = new Thread(ThreadParam.TcpClient);
+            Thread thread = new Thread(() => ThreadParam.TcpClient(ip, message));
             thread.Start();
         }
 
@@ -624,13 +628,15 @@ where not exists(select * from signin where ticket_no = '{0}' and machine_name =
         /// </summary>
         public static void TcpServer()
         {
+            TcpListener tcpListener = null;
+            TcpClient tcpClient = null;
             try
             {                
                 BrasalioConsole.logger.Info("准备同步签到数据，等待连接……");
 
-                TcpListener tcpListener = new TcpListener(IPAddress.Any, 2000);
+                tcpListener = new TcpListener(IPAddress.Any, 2000);
                 tcpListener.Start();
-                TcpClient tcpClient = tcpListener.AcceptTcpClient();
+                tcpClient = tcpListener.AcceptTcpClient();
                 BrasalioConsole.logger.Info("客户端连接成功！开始接收签到数据");
                 
                 NetworkStream networkStream = tcpClient.GetStream();
@@ -655,6 +661,10 @@ where not exists(select * from signin where ticket_no = '{0}' and machine_name =
             catch (Exception ex)
             {
                 utils.WriteLog(ex.ToString(), "");
+                if (tcpClient != null)
+                    tcpClient.Close();
+                if (tcpListener != null)
+                    tcpListener.Stop();
             }
         }
 
@@ -762,14 +772,13 @@ where not exists(select * from signin where ticket_no = '{0}' and machine_name =
     class ThreadParam
     {
         public static NLog.Logger logger = NLog.LogManager.GetCurrentClassLogger();
-        public static string ip = "127.0.0.1";
-        public static string message;
-        public static void TcpClient()
+        public static void TcpClient(string ip, string message)
         {
+            TcpClient client = null;
             try
             {
                 logger.Info("开始发送签到数据");
-                TcpClient client = new TcpClient(ThreadParam.ip, 2000);
+                client = new TcpClient(ip, 2000);
                 NetworkStream networkStream = client.GetStream();
                 byte[] data = Encoding.UTF8.GetBytes(message);
                 networkStream.Write(data, 0, data.Length);
@@ -780,6 +789,8 @@ where not exists(select * from signin where ticket_no = '{0}' and machine_name =
             catch (Exception ex)
             {               
                 utils.WriteLog(ex.ToString(), "");        
+                if (client != null)
+                    client.Close();
             }
         }
     }

@@ -56,6 +56,16 @@ namespace tests
             Kiosk.WaitFor(() => Kiosk.Form.Controls.Find("lblStatus", true)[0].Text == marker);
         }
 
+        private static string Receive(TcpListener listener)
+        {
+            Kiosk.WaitFor(listener.Pending);
+            using (TcpClient client = listener.AcceptTcpClient())
+            {
+                listener.Stop();
+                return new StreamReader(client.GetStream()).ReadToEnd();
+            }
+        }
+
         [Fact]
         public void SigninIsStoredOnce()
         {
@@ -73,6 +83,14 @@ namespace tests
                 udp.Send(message, message.Length, "127.0.0.1", 9050);
             Flush();
             Assert.Equal(0, Kiosk.Count("select count(*) from signin"));
+        }
+
+        [Fact]
+        public void ShortPacketLeavesTheListenerRunning()
+        {
+            using (UdpClient udp = new UdpClient())
+                udp.Send(new byte[] { 0x68, 0x69 }, 2, "127.0.0.1", 9050);
+            Flush();
         }
 
         [Fact]
@@ -105,11 +123,7 @@ namespace tests
             TcpListener asker = new TcpListener(IPAddress.Loopback, 2000);
             asker.Start();
             Send("sync", "127.0.0.1,2026-12-14 10:00:00");
-            string answer;
-            Kiosk.WaitFor(asker.Pending);
-            using (TcpClient client = asker.AcceptTcpClient())
-                answer = new StreamReader(client.GetStream()).ReadToEnd();
-            asker.Stop();
+            string answer = Receive(asker);
             Assert.Equal("OTHER|" + Kiosk.Member2 + "|总签到|2026-12-14 11:00:00|__", answer);
 
             DataAccess.Exec("delete from signin");
@@ -117,6 +131,19 @@ namespace tests
             Kiosk.WaitFor(() => IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Any(e => e.Port == 2000));
             BrasalioConsole.SendTcpMessage("127.0.0.1", answer);
             Kiosk.WaitFor(() => Kiosk.Count("select count(*) from signin where ticket_no = '1000-0000-0002'") == 1);
+        }
+
+        [Fact]
+        public void TcpMessagesReachTheirOwnHosts()
+        {
+            TcpListener first = new TcpListener(IPAddress.Loopback, 2000);
+            TcpListener second = new TcpListener(IPAddress.Parse("127.0.0.2"), 2000);
+            first.Start();
+            second.Start();
+            BrasalioConsole.SendTcpMessage("127.0.0.1", "first");
+            BrasalioConsole.SendTcpMessage("127.0.0.2", "second");
+            Assert.Equal("first", Receive(first));
+            Assert.Equal("second", Receive(second));
         }
 
         [Fact]

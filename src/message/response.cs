@@ -74,7 +74,8 @@ namespace brasalio.message
                         printer.print(match.Groups[0].Value);
                     }
                 }
-            } catch (Exception) {
+            } catch (Exception ex) {
+                utils.WriteLog(ex.ToString(), "");
             }
         }
 
@@ -92,7 +93,8 @@ namespace brasalio.message
                         DataAccess.Exec(data);
                     }                    
                 }
-            } catch (Exception) {
+            } catch (Exception ex) {
+                utils.WriteLog(ex.ToString(), "");
             }
         }
         #endregion
