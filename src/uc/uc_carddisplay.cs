@@ -64,10 +64,11 @@ namespace brasalio.uc
             // 83 labels.
             while (curr < this.Width)
             {
-                e.Graphics.DrawString(curr.ToString(),fn,new SolidBrush(Color.Black),curs*pixsel,2);
+                e.Graphics.DrawString(curr.ToString(),fn,Brushes.Black,curs*pixsel,2);
                 curr = curr + addc;
                 curs = curs+1;
             }
+            fn.Dispose();
         }
 
         private void ry_Paint(object sender, PaintEventArgs e)
@@ -80,10 +81,11 @@ namespace brasalio.uc
             // Same labels as rx_Paint, down the vertical rule.
             while (curr < this.Height)
             {
-                e.Graphics.DrawString(curr.ToString(),fn,new SolidBrush(Color.Black),2,curs*pixsel);
+                e.Graphics.DrawString(curr.ToString(),fn,Brushes.Black,2,curs*pixsel);
                 curr = curr + addc;
                 curs = curs+1;
             }
+            fn.Dispose();
         }
     }
 }
