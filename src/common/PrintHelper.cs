@@ -45,10 +45,12 @@ namespace brasalio.common
                 PrintDocument doc = new PrintDocument();
                 doc.PrintPage += (sender, e) =>
                 {
-                    Font font = new Font("arial", 14);
-                    e.Graphics.DrawString(member.name, font, Brushes.Black, 20, 20);
-                    e.Graphics.DrawString(member.company, font, Brushes.Black, 20, 50);
-                    e.Graphics.DrawString(member.regcode, font, Brushes.Black, 20, 80);
+                    using (Font font = new Font("arial", 14))
+                    {
+                        e.Graphics.DrawString(member.name, font, Brushes.Black, 20, 20);
+                        e.Graphics.DrawString(member.company, font, Brushes.Black, 20, 50);
+                        e.Graphics.DrawString(member.regcode, font, Brushes.Black, 20, 80);
+                    }
                 };
                 doc.Print();
             }
