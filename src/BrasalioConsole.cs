@@ -27,7 +27,7 @@ namespace brasalio
     {
          static ContainerBuilder builder = new ContainerBuilder();
          public static IContainer container = null;
-        private static string _cpuInfo = "";
+        private static string _processorId = "";
         public static bool blocked = true;
         public static bool locked = true;
         public static bool ClientLocked = true;
@@ -35,7 +35,7 @@ namespace brasalio
         public static bool enable_printer = true;
         public static bool auto_signin = false;
         public static Event CurrentEvent = null;
-        public static bool SysnCompletedOver = false;
+        public static bool SyncCompletedOver = false;
         public static string eventTitle = string.Empty;
         public static string eventName = string.Empty;
         public static int eventId = 0;
@@ -103,22 +103,22 @@ namespace brasalio
         /// <returns></returns>
         public static string GetProcessorId()
         {
-            if (string.IsNullOrEmpty(_cpuInfo))
+            if (string.IsNullOrEmpty(_processorId))
             {
                 IPHostEntry ipHostEntry = Dns.GetHostEntry(Dns.GetHostName());
                 foreach (IPAddress ipAddress in ipHostEntry.AddressList)
                 {
                     if (ipAddress.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
                     {
-                        if (_cpuInfo != null && _cpuInfo.Length > 0)
+                        if (_processorId != null && _processorId.Length > 0)
                         {
-                            _cpuInfo += "-";
+                            _processorId += "-";
                         }
-                        _cpuInfo += ipAddress.ToString().Substring(ipAddress.ToString().LastIndexOf(".") + 1);
+                        _processorId += ipAddress.ToString().Substring(ipAddress.ToString().LastIndexOf(".") + 1);
                     }
                 }
             }
-            return _cpuInfo;
+            return _processorId;
         }
 
         public static bool EnableKZP
@@ -219,44 +219,44 @@ namespace brasalio
 
                 EndPoint Remote = (EndPoint)ipep;
 
-                string sender = string.Empty;
+                string data = string.Empty;
                 string type = string.Empty;
 
                 do
                 {
-                    string responseMachineName = ReceiveUDPMessage(sock, ref Remote, ref sender, ref type);//不断监听广播包                    
+                    string sender = ReceiveUDPMessage(sock, ref Remote, ref data, ref type);//不断监听广播包                    
                     switch(type)
                     {
                         case "start":
-                            response.start(responseMachineName);
+                            response.start(sender);
                             break;
                         case "stop":
-                            response.stop(responseMachineName);
+                            response.stop(sender);
                             break;
                         case "echo":
-                            response.echo(responseMachineName);
+                            response.echo(sender);
                             break;
                         case "sync":
-                            response.sync(responseMachineName, sender);
+                            response.sync(sender, data);
                             break;
                         case "signin":
-                            response.signin(responseMachineName, sender);
+                            response.signin(sender, data);
                             break;
                         case "play":
-                            response.play(responseMachineName, sender);
+                            response.play(sender, data);
                             break;
                         case "adduser":
-                            response.adduser(responseMachineName, sender);
+                            response.adduser(sender, data);
                             break;
                         case "updateuser":
-                            response.updateuser(responseMachineName, sender);
+                            response.updateuser(sender, data);
                             break;
                         default:
-                            form.UpdateFormStatus(sender);
+                            form.UpdateFormStatus(data);
                             break;
                     }                    
                 }
-                while (sender != "finish");
+                while (data != "finish");
             }
             catch (SocketException ex)
             {
@@ -368,7 +368,8 @@ namespace brasalio
         /// <summary>
         /// 导入签到数据
         /// </summary>
-        /// <param name="fileName"></param>
+        /// <param name="message"></param>
+        /// <param name="total"></param>
         public static int ImportSyncData(string message,out int total)
         {
             StringBuilder sb = new StringBuilder();
@@ -443,9 +444,9 @@ where not exists(select * from signin where ticket_no = '{0}' and machine_name =
             BrasalioConsole.logger.Info("用户签到：机器名称：{0},门票编号：{1},会场名称：{2},签到时间：{3}", machine_name, ticket_no, venue_name, signin_date);
         }
 
-        public static int UpdateSigninState(string messgae, string venueName)
+        public static int UpdateSigninState(string message, string venueName)
         {
-            var records = Regex.Split(messgae, "__");
+            var records = Regex.Split(message, "__");
             foreach (string record in records)
             {
                 if (!string.IsNullOrEmpty(record))
@@ -474,7 +475,7 @@ where not exists(select * from signin where ticket_no = '{0}' and machine_name =
         /// <summary>
         /// 检查用户是否存在
         /// </summary>
-        /// <param name="one"></param>
+        /// <param name="ticket_no"></param>
         /// <returns></returns>
         public static bool CheckUserExist(string ticket_no)
         {
@@ -487,7 +488,7 @@ where not exists(select * from signin where ticket_no = '{0}' and machine_name =
         /// <summary>
         /// 获取用户邮箱或姓名
         /// </summary>
-        /// <param name="one"></param>
+        /// <param name="ticket_no"></param>
         /// <returns></returns>
         public static string GetUserNameOrEmail(string ticket_no)
         {
@@ -507,7 +508,7 @@ where not exists(select * from signin where ticket_no = '{0}' and machine_name =
         /// <summary>
         /// 检查场景是否授权
         /// </summary>
-        /// <param name="one"></param>
+        /// <param name="ticket_no"></param>
         /// <returns></returns>
         public static bool CheckScenes(string ticket_no)
         {
@@ -529,7 +530,7 @@ where not exists(select * from signin where ticket_no = '{0}' and machine_name =
         /// <summary>
         /// 检查是否挂失
         /// </summary>
-        /// <param name="one"></param>
+        /// <param name="ticket_no"></param>
         /// <returns></returns>
         public static bool ReportLoss(string ticket_no)
         {
@@ -566,7 +567,7 @@ where not exists(select * from signin where ticket_no = '{0}' and machine_name =
         /// <summary>
         /// 根据门票编号获取用户信息
         /// </summary>
-        /// <param name="one"></param>
+        /// <param name="ticket_no"></param>
         /// <returns></returns>
         public static member GetMemberInfo(string ticket_no)
         {
@@ -649,9 +650,9 @@ where not exists(select * from signin where ticket_no = '{0}' and machine_name =
                     count = networkStream.Read(data, 0, data.Length);
                     networkStream.Flush();
                 }
-                int ok_total_records = 0;
-                int total_records = ImportSyncData(message, out ok_total_records);
-                BrasalioConsole.logger.Info("共接收{1}条签到数据,同步{0}条", total_records, ok_total_records);
+                int total_records = 0;
+                int synced_records = ImportSyncData(message, out total_records);
+                BrasalioConsole.logger.Info("共接收{1}条签到数据,同步{0}条", synced_records, total_records);
 
                 tcpClient.Close();
                 tcpListener.Stop();
@@ -739,7 +740,7 @@ where not exists(select * from signin where ticket_no = '{0}' and machine_name =
         /// </summary>
         /// <param name="ctr">FORM</param>
         /// <returns></returns>
-        public static Form ShowForm(Form ctr, string action="", bool autoShow=true, bool isModel=true)
+        public static Form ShowForm(Form ctr, string action="", bool autoShow=true, bool isModal=true)
         {
             if (ctr != null)
             {
@@ -757,7 +758,7 @@ where not exists(select * from signin where ticket_no = '{0}' and machine_name =
                 }
                 if (!hasForm && autoShow)
                 {
-                    if (isModel)
+                    if (isModal)
                         ctr.ShowDialog();
                     else
                         ctr.Show();
