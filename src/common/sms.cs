@@ -55,11 +55,11 @@ namespace brasalio.common
                         Uri.EscapeDataString(DataAccess.MD5Hash(DataAccess.userpwd) ?? string.Empty),
                         Uri.EscapeDataString(currentMember.mobile ?? string.Empty),
                         Uri.EscapeDataString(content ?? string.Empty)));
-                    HttpWebResponse responses = (HttpWebResponse)request.GetResponse();
-                    Stream resStream = responses.GetResponseStream();
+                    HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                    Stream resStream = response.GetResponseStream();
                     StreamReader sr = new StreamReader(resStream);
                     jsret = sr.ReadToEnd();
-                    responses.Close();
+                    response.Close();
 
                     // The gateway's response body is returned as is.
                     return jsret;

@@ -36,11 +36,11 @@ namespace brasalio.message
         public static void sync(string sender, string data) {
             if (sender == BrasalioConsole.GetProcessorId())
                 return;
-            string process = data.Split(',')[0];
+            string ip = data.Split(',')[0];
             string received_timetext = data.Split(',')[1];
-            logger.Info("接收到客户端{0}({1})请求同步数据", sender, process);
+            logger.Info("接收到客户端{0}({1})请求同步数据", sender, ip);
             data = BrasalioConsole.ExportSyncData(received_timetext);
-            BrasalioConsole.SendTcpMessage(process, data);
+            BrasalioConsole.SendTcpMessage(ip, data);
         }
 
         public static void signin(string sender, string data) {
