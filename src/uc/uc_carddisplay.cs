@@ -54,36 +54,36 @@ namespace brasalio.uc
 
         private void rx_Paint(object sender, PaintEventArgs e)
         {
-            int pixsel=38;
-            int curr=0;
-            int addc=5;
-            int curs=0;
+            int spacing=38;
+            int label=0;
+            int step=5;
+            int index=0;
             Font fn=new Font("arial",9);
             // Labels read 0, 5, 10 and so on, one every 38 pixels; the loop bound compares the
             // label value, not its x position, to the control width, so a 414-wide control draws
             // 83 labels.
-            while (curr < this.Width)
+            while (label < this.Width)
             {
-                e.Graphics.DrawString(curr.ToString(),fn,Brushes.Black,curs*pixsel,2);
-                curr = curr + addc;
-                curs = curs+1;
+                e.Graphics.DrawString(label.ToString(),fn,Brushes.Black,index*spacing,2);
+                label = label + step;
+                index = index+1;
             }
             fn.Dispose();
         }
 
         private void ry_Paint(object sender, PaintEventArgs e)
         {
-            int pixsel=38;
-            int curr=0;
-            int addc=5;
-            int curs=0;
+            int spacing=38;
+            int label=0;
+            int step=5;
+            int index=0;
             Font fn=new Font("arial",9);
             // Same labels as rx_Paint, down the vertical rule.
-            while (curr < this.Height)
+            while (label < this.Height)
             {
-                e.Graphics.DrawString(curr.ToString(),fn,Brushes.Black,2,curs*pixsel);
-                curr = curr + addc;
-                curs = curs+1;
+                e.Graphics.DrawString(label.ToString(),fn,Brushes.Black,2,index*spacing);
+                label = label + step;
+                index = index+1;
             }
             fn.Dispose();
         }
