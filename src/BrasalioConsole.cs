@@ -158,7 +158,7 @@ namespace brasalio
                 
                 sock.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
 
-                sock.SendTo(msg, (EndPoint)remote);
+                sock.SendTo(msg, remote);
             }
             catch (Exception ex)
             {
@@ -184,7 +184,6 @@ namespace brasalio
                 // 定义远程服务器端点
                 IPEndPoint remote = new IPEndPoint(IPAddress.Parse(receiverIP), 9050);
 
-                string sender = GetMachineName();//只需要用户名
                 StringBuilder sb = new StringBuilder();
                 sb.Append("sender:temp_sender\n");
                 sb.Append("receiver:" + receiver + "\n");
@@ -196,7 +195,7 @@ namespace brasalio
 
                 sock.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
 
-                sock.SendTo(msg, (EndPoint)remote);
+                sock.SendTo(msg, remote);
             }
             catch (Exception ex)
             {
@@ -217,14 +216,14 @@ namespace brasalio
             {
                 sock.Bind(ipep);
 
-                EndPoint Remote = (EndPoint)ipep;
+                EndPoint remote = ipep;
 
                 string data = string.Empty;
                 string type = string.Empty;
 
                 do
                 {
-                    string sender = ReceiveUDPMessage(sock, ref Remote, ref data, ref type);//不断监听广播包                    
+                    string sender = ReceiveUDPMessage(sock, ref remote, ref data, ref type);//不断监听广播包                    
                     switch(type)
                     {
                         case "start":
@@ -537,7 +536,7 @@ where not exists(select * from signin where ticket_no = '{0}' and machine_name =
             DataSet ds = DataAccess.GetDataSet(string.Format("select * from eventmember where regcode = '{0}'", SqlText(ticket_no)));
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
-                return ds.Tables[0].Rows[0]["reportLoss"].ToString() == "1" ? true : false;
+                return ds.Tables[0].Rows[0]["reportLoss"].ToString() == "1";
             }
             return false;
         }
@@ -547,7 +546,7 @@ where not exists(select * from signin where ticket_no = '{0}' and machine_name =
             DataSet ds = DataAccess.GetDataSet(string.Format("select * from signin where ticket_no = '{0}' and venue_name = '{1}'", SqlText(ticket_no),SqlText(BrasalioConsole.venue)));
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
-                return ds.Tables[0].Rows[0]["status"].ToString() == "3" ? true : false;
+                return ds.Tables[0].Rows[0]["status"].ToString() == "3";
             }
             return false;
         }
@@ -582,7 +581,7 @@ where not exists(select * from signin where ticket_no = '{0}' and machine_name =
                 member.company = ds.Tables[0].Rows[0]["company"].ToString();
                 member.address = ds.Tables[0].Rows[0]["address"].ToString();
                 member.regcode = ds.Tables[0].Rows[0]["regcode"].ToString();
-                member.reportLoss = ds.Tables[0].Rows[0]["reportLoss"].ToString() == "1" ? true : false;
+                member.reportLoss = ds.Tables[0].Rows[0]["reportLoss"].ToString() == "1";
             }
             
             return member;
@@ -606,7 +605,7 @@ where not exists(select * from signin where ticket_no = '{0}' and machine_name =
                 member.company = ds.Tables[0].Rows[0]["company"].ToString();
                 member.address = ds.Tables[0].Rows[0]["address"].ToString();
                 member.regcode = ds.Tables[0].Rows[0]["regcode"].ToString();
-                member.reportLoss = ds.Tables[0].Rows[0]["reportLoss"].ToString() == "1" ? true : false;
+                member.reportLoss = ds.Tables[0].Rows[0]["reportLoss"].ToString() == "1";
             }
 
             return member;

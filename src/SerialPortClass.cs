@@ -142,8 +142,7 @@ namespace brasalio
         public void SendMsgAsyn(string msg)
         {
             Thread thread = new Thread(command => { lock (sendLock) SendMsg(command); });
-            object message = msg;
-            thread.Start(message);
+            thread.Start(msg);
         }
 
         /// <summary>

@@ -51,8 +51,7 @@ namespace brasalio.common
                 {
                     return null;
                 }
-                int temp = Convert.ToInt32(ob);
-                return temp;
+                return Convert.ToInt32(ob);
             }
             catch
             {
@@ -73,8 +72,7 @@ namespace brasalio.common
             {
                 // Any failure, including overflow past Int32 range, collapses to 0, so 0 cannot be
                 // told apart from a real zero.
-                int temp = Convert.ToInt32(ob);
-                return temp;
+                return Convert.ToInt32(ob);
             }
             catch
             {
@@ -102,8 +100,7 @@ namespace brasalio.common
                 }
                 // Parsing a string uses the current culture, so the accepted date formats depend
                 // on the machine's regional settings.
-                DateTime temp = Convert.ToDateTime(ob);
-                return temp;
+                return Convert.ToDateTime(ob);
             }
             catch
             {
@@ -127,8 +124,7 @@ namespace brasalio.common
                 {
                     return null;
                 }
-                bool temp = Convert.ToBoolean(ob);
-                return temp;
+                return Convert.ToBoolean(ob);
             }
             catch
             {
@@ -148,8 +144,7 @@ namespace brasalio.common
             try
             {
                 // Values outside 0..255 overflow into the catch and become 0.
-                byte temp = Convert.ToByte(ob);
-                return temp;
+                return Convert.ToByte(ob);
             }
             catch
             {
@@ -463,8 +458,7 @@ namespace brasalio.common
                         {
                             // Values come back as text, so numeric and date fields are later
                             // parsed from their string form by the To* helpers.
-                            string res = this.jd[par].ToSupString();
-                            return res;
+                            return this.jd[par].ToSupString();
                         }
                         catch
                         {

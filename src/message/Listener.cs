@@ -14,7 +14,6 @@ namespace brasalio.message
 
             // Blocks the calling thread until one local client connects on port 2000.
             TcpClient client =  tcpListener.AcceptTcpClient();
-            NetworkStream clientStream = client.GetStream();
             client.Close();
             tcpListener.Stop();
         }
